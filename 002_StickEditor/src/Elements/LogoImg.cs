@@ -1,5 +1,5 @@
 using StickEditor.Classes;
-using StickEditor.DL;
+using StickEditor.Data;
 using StickEditor.GfxClasses;
 
 namespace StickEditor.Elements
@@ -13,7 +13,7 @@ namespace StickEditor.Elements
             CreateElement();
 
             // After a logo is saved, every logo element reloads its picture.
-            Dl.Instance.LogoImageChangeSaved += InstanceOnLogoImageChangeSaved; 
+            DataLayer.Instance.LogoImageChangeSaved += InstanceOnLogoImageChangeSaved; 
         }
 
         private void InstanceOnLogoImageChangeSaved(object sender, LogoImageEventArgs logoImageEventArgs)

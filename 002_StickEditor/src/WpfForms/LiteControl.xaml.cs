@@ -33,7 +33,7 @@ namespace StickEditor.WpfForms
 			// If no item matches the saved Id, SelectedItem stays null and the stick starts with a
 			// null Good.
 			if (GoodsBox.ItemsSource != null)
-				foreach (var g in GoodsBox.ItemsSource.Cast<Good>().Where(good => good.Id == Settings.Default.SelectedLiteGood))
+				foreach (var g in GoodsBox.ItemsSource.Cast<Good>().Where(good => good.Id == Properties.Settings.Default.SelectedLiteGood))
 					GoodsBox.SelectedItem = g;
 
 			var liteSettings = DataLayer.Instance.LiteSettingsGet();
@@ -78,7 +78,7 @@ namespace StickEditor.WpfForms
 		private void Selector_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			_llc.Good = (Good) ((ComboBox) sender).SelectedItem;
-			Settings.Default.SelectedLiteGood = _llc.Good.Id;
+			Properties.Settings.Default.SelectedLiteGood = _llc.Good.Id;
 		}
 
 		private void Hight_SelectionChanged(object sender, SelectionChangedEventArgs e)

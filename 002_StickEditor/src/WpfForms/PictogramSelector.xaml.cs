@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using StickEditor.Classes;
-using StickEditor.DL;
+using StickEditor.Data;
 
 namespace StickEditor.WpfForms
 {
@@ -84,7 +84,7 @@ namespace StickEditor.WpfForms
         /// <param name="e"></param>
         private void PictogramSelector_OnLoaded(object sender, RoutedEventArgs e)
         {
-            _imageList = Dl.Instance.LogoImagesGet(true);
+            _imageList = DataLayer.Instance.LogoImagesGet(true);
 
             // The panel width is treated as 54.5 grid units, so at 545 pixels wide one unit is 10
             // pixels. Image sizes are divided by 8 to turn pixels into grid units, so a

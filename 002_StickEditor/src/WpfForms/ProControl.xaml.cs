@@ -5,8 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using StickEditor.Classes;
-using StickEditor.DL;
-using Xceed.Wpf.Toolkit;
+using StickEditor.Data;
 using Colors = System.Windows.Media.Colors;
 using DataGrid = System.Windows.Controls.DataGrid;
 using System.Windows.Forms;
@@ -51,7 +50,7 @@ namespace StickEditor.WpfForms
             // below does not trigger a second preview build; it is re-attached at the end.
             LabelsListGrid.SelectionChanged -= LabelsGrid_SelectionChanged;
             LabelsListGrid.BeginInit();
-            _labels = Dl.Instance.SticksGet();
+            _labels = DataLayer.Instance.SticksGet();
             // Display ids start at 4 and count up in list order, so the first template shows 4,
             // the second 5, and so on; the same numbering is used after delete and add.
             int terminalId = 4;
@@ -59,7 +58,7 @@ namespace StickEditor.WpfForms
             {
                 le.TerminalId = terminalId;
 
-                Stick b = Dl.Instance.StickGet(le.Id);
+                Stick b = DataLayer.Instance.StickGet(le.Id);
 
                 foreach (LabelElement element in b.Elements)
                 {
@@ -74,7 +73,7 @@ namespace StickEditor.WpfForms
                 }
 
                 // Every template is written back on each fill, whether or not any element changed.
-                Dl.Instance.UpdateStick(b);
+                DataLayer.Instance.UpdateStick(b);
 
                 terminalId++;
             }
@@ -102,7 +101,7 @@ namespace StickEditor.WpfForms
 
             var lbl = new StickListElement(inputParamDialog.Answer.Trim(), height, -1);
 
-            Dl.Instance.StickUpdateHeader(lbl);
+            DataLayer.Instance.StickUpdateHeader(lbl);
             // This continues the 4-based numbering of FillLabelList, so a new template gets the
             // next number after the last existing one.
             lbl.TerminalId = _labels.Count + 4;
@@ -135,11 +134,11 @@ namespace StickEditor.WpfForms
             if (res != MessageBoxResult.Yes) return;
 
             LabelsListGrid.BeginInit();
-            Dl.Instance.StickDelete((((StickListElement)LabelsListGrid.SelectedItem)).Id);
+            DataLayer.Instance.StickDelete((((StickListElement)LabelsListGrid.SelectedItem)).Id);
 
             // The list is reloaded and renumbered from 4, so numbers close the gap left by the
             // deleted template.
-            _labels = Dl.Instance.SticksGet();
+            _labels = DataLayer.Instance.SticksGet();
             int terminalId = 4;
             foreach (var le in _labels)
             {
@@ -172,7 +171,7 @@ namespace StickEditor.WpfForms
             int id = ((LabelSelect)d).Selected;
             if (id < 0) return;
             //copy
-            Dl.Instance.StickElementsCopy(selected.Id, id);
+            DataLayer.Instance.StickElementsCopy(selected.Id, id);
             FillLabelList();
         }
 

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using StickEditor.Classes;
-using StickEditor.DL;
+using StickEditor.Data;
 using StickEditor.Properties;
 
 namespace StickEditor.WpfForms
@@ -35,13 +35,13 @@ namespace StickEditor.WpfForms
         /// </summary>
         private void GoodsChanged(object sender, SelectionChangedEventArgs e)
         {
-            Settings.Default.SelectedProGood = ((Good)GoodsBox.SelectedItem).Id;
+            Properties.Settings.Default.SelectedProGood = ((Good)GoodsBox.SelectedItem).Id;
             _llc.Good = (Good)GoodsBox.SelectedItem;
         }
 
         private void Receipt_OnLoaded(object sender, RoutedEventArgs e)
         {
-            _llc = Dl.Instance.ReceiptSettingsGet();
+            _llc = DataLayer.Instance.ReceiptSettingsGet();
             _llc.CashierName = OperatorsComboBox.Text;
             DataContext = _llc;
             var strstructreceipt = new Classes.Receipt(Translate.Value("ReceiptCaption") + " 1", Translate.Value("ReceiptCaption") + " 2", Translate.Value("ReceiptCaption") + " 3", Translate.Value("ReceiptCaption") + " 4", Translate.Value("ReceiptCaption") + " 5", Translate.Value("ReceiptInfo") + " 1", Translate.Value("ReceiptInfo") + " 2", Translate.Value("ReceiptInfo") + " 3", false);
@@ -75,7 +75,7 @@ namespace StickEditor.WpfForms
                 selectedGood = gs[0];
             foreach (Good g in GoodsBox.ItemsSource)
             {
-                if (g.Id == Settings.Default.SelectedProGood)
+                if (g.Id == Properties.Settings.Default.SelectedProGood)
                 {
                     selectedGood = g;
                 }
