@@ -78,7 +78,7 @@ namespace SearchDrv
             // The local port is recorded, and the sender is closed before rebinding the same port,
             // so replies to it reach the listener.
             int localPort = ((IPEndPoint)udpClient.Client.LocalEndPoint).Port;
-            udpClient.Connect(IPAddress.Broadcast, DestPort);
+            udpClient.Connect(IPAddress.Parse(Settings.Default.BroadcastAddress), DestPort);
             udpClient.Send(SendBytes, SendBytes.Length);
             udpClient.Close();
 
