@@ -87,7 +87,7 @@ namespace SearchDrv
                 if (IpValid(value))
                 {
                     var s = value.Split(':');
-                    IPAddress.TryParse(s[0], out var ip);
+                    var ip = string.Join(".", s[0].Split('.').Select(int.Parse));
                     value = ip + ":" + Convert.ToInt32(s[1]);
                 }
 
