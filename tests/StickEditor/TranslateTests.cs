@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using StickEditor;
+using Xunit;
+
+namespace Tests
+{
+    public class TranslateTests
+    {
+        [Fact]
+        public void BuiltInTextsStandAtTheirKeys()
+        {
+            Translate.InitTr("419");
+
+            Assert.Equal("Толщина линии", Translate.Value("ThiknessSelecterTitle"));
+            Assert.Equal("Код товара", Translate.Value("code"));
+            Assert.Equal("Знак сертификации", Translate.Value("ElementProducercertificationSymbol"));
+            Assert.Equal("EAN13", Translate.Value("ElementProducerEan13"));
+            Assert.Equal("Все изменения в текущей базе шаблонов будут утеряны.", Translate.Value("AllChangesWillBeLostCurDb"));
+            Assert.Equal("No value", Translate.Value("NoSuchKey"));
+        }
+
+        [Fact]
+        public void ShippedFileGivesEnglishTexts()
+        {
+            WithLanguageFile(File.ReadAllText(ShippedFile), () =>
+            {
+                Assert.Equal("Goods code", Translate.Value("Code"));
+                Assert.Equal("Global Trade Item Number. A GTIN-13 can be \r\nencoded in EAN-13 (a zero and 13 digits)", Translate.Value("Ean128EditDesc2"));
+            });
+        }
+
+        [Fact]
+        public void KeyMissingFromFileKeepsBuiltInText()
+        {
+            XDocument doc = XDocument.Load(ShippedFile);
+            doc.Descendants("Element").Single(e => e.Attribute("ID").Value == "Code").Remove();
+
+            WithLanguageFile(doc.ToString(), () =>
+            {
+                Assert.Equal("Код товара", Translate.Value("Code"));
+                Assert.Equal("PLU number", Translate.Value("Plu"));
+            });
+        }
+
+        // The file that the build copies beside the program (and the tests).
+        static readonly string ShippedFile = Path.Combine(AppContext.BaseDirectory, "TranslateLabelEditor.xml");
+
+        // Puts the text where InitTr looks for the file (its assembly's folder joined with '\', which on Linux
+        // names a file beside that folder), loads English, and restores what was there afterwards.
+        static void WithLanguageFile(string text, Action check)
+        {
+            string target = Path.GetDirectoryName(typeof(Translate).Assembly.Location) + "\\TranslateLabelEditor.xml";
+            byte[] saved = File.Exists(target) ? File.ReadAllBytes(target) : null;
+            File.WriteAllText(target, text);
+            try
+            {
+                Translate.InitTr("409");
+                check();
+            }
+            finally
+            {
+                if (saved == null) File.Delete(target); else File.WriteAllBytes(target, saved);
+                Translate.InitTr("419");
+            }
+        }
+    }
+}
