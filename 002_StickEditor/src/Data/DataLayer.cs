@@ -285,7 +285,7 @@ namespace StickEditor.Data
 
 				var ht = new Hashtable { { "Id", stick.Id} };
 
-				var query = "DELETE FROM StickElements WHERE StickId = :id";
+				var query = "DELETE FROM StickElements WHERE StickId = :Id";
 				ExecuteNonQuery(query, ht);
 
 				ht.Add("Description", stick.Descriptiont);
@@ -344,10 +344,10 @@ namespace StickEditor.Data
 				// caller's Id, whether or not the label existed before.
 				var ht = new Hashtable { { "Id", stick.Id } };
 
-				var query = "DELETE FROM StickElements WHERE StickId = :id";
+				var query = "DELETE FROM StickElements WHERE StickId = :Id";
 				ExecuteNonQuery(query, ht);
 
-				query = "DELETE FROM Sticks WHERE Id = :id";
+				query = "DELETE FROM Sticks WHERE Id = :Id";
 				ExecuteNonQuery(query, ht);
 
 
@@ -731,6 +731,34 @@ namespace StickEditor.Data
 				}
 			}
 
+		}
+
+		/// <summary>
+		/// Creates the template database at path from the shipped script (Data/Sticks.sql) when no
+		/// file is there.
+		/// </summary>
+		public static void CreateDatabaseIfMissing(string path)
+		{
+			if (File.Exists(path)) return;
+
+			string script;
+			using (var stream = typeof(DataLayer).Assembly.GetManifestResourceStream("StickEditor.Data.Sticks.sql"))
+			using (var reader = new StreamReader(stream))
+			{
+				script = reader.ReadToEnd();
+			}
+
+			using (var conn = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = path, Version = 3 }.ConnectionString))
+			{
+				conn.Open();
+				using (var transaction = conn.BeginTransaction())
+				using (var command = conn.CreateCommand())
+				{
+					command.CommandText = script;
+					command.ExecuteNonQuery();
+					transaction.Commit();
+				}
+			}
 		}
 
 		public void DbOnClose()
