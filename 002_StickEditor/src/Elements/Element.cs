@@ -201,8 +201,17 @@ namespace StickEditor.Elements
             CheckOutside();
         }
 
+        /// <summary>
+        /// Moves the field back, on the 8-unit grid, until it ends inside its canvas.
+        /// </summary>
         internal void CheckOutside()
         {
+            if (!(Parent is Canvas canvas))
+                return;
+            var maxLeft = Math.Floor((canvas.Width - Width) / 8) * 8;
+            var maxTop = Math.Floor((canvas.Height - Height) / 8) * 8;
+            Canvas.SetLeft(this, Math.Max(0, Math.Min(Canvas.GetLeft(this), maxLeft)));
+            Canvas.SetTop(this, Math.Max(0, Math.Min(Canvas.GetTop(this), maxTop)));
         }
 
         /// <summary>

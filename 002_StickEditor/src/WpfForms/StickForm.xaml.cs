@@ -766,6 +766,31 @@ namespace StickEditor.WpfForms
             AddElementEditorBinding(mostTopElement as Element);
         }
 
+        /// <summary>
+        /// Drags the field on the 8-unit grid and keeps it inside the canvas.
+        /// </summary>
+        private void MoveThumb_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
+        {
+            if (((FrameworkElement)sender).DataContext is Element element)
+            {
+                Canvas.SetLeft(element, (Canvas.GetLeft(element) + e.HorizontalChange).SnapToGrid(8));
+                Canvas.SetTop(element, (Canvas.GetTop(element) + e.VerticalChange).SnapToGrid(8));
+                element.CheckOutside();
+            }
+        }
+
+        /// <summary>
+        /// Resizes the field on the 8-unit grid within the limits its builder sets.
+        /// </summary>
+        private void ResizeThumb_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
+        {
+            if (((FrameworkElement)sender).DataContext is Element element)
+            {
+                element.Width = Math.Max(element.GetMinWidth(), Math.Min(element.GetMaxWidth(), (element.Width + e.HorizontalChange).SnapToGrid(8)));
+                element.Height = Math.Max(element.GetMinHeight(), Math.Min(element.GetMaxHeight(), (element.Height + e.VerticalChange).SnapToGrid(8)));
+            }
+        }
+
         #region SelectOnGotFocus
 
         private void SelectTextOnGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -861,9 +886,18 @@ namespace StickEditor.WpfForms
             return usedImagesId;
         }
 
-        private void Save(Stick stick)
+        /// <summary>
+        /// Refuses, with a message, a template whose fields leave it.
+        /// </summary>
+        private bool Save(Stick stick)
         {
+            if (!CheckElementsSize(stick))
+            {
+                MessageBox.Show(this, Translate.Value("StickFormOutOfBounds"), "", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return false;
+            }
             DataLayer.Instance.UpdateStick(stick);
+            return true;
         }
 
         /// <summary>
@@ -1165,7 +1199,7 @@ namespace StickEditor.WpfForms
 
                     case MessageBoxResult.Yes:
                         Stick stick = GetCurentStick();
-                        Save(stick);
+                        e.Cancel = !Save(stick);
                         break;
 
                     case MessageBoxResult.No:
@@ -1486,7 +1520,7 @@ namespace StickEditor.WpfForms
         private void SaveClick(object sender, RoutedEventArgs e)
         {
             Stick stick = GetCurentStick();
-            Save(stick);
+            if (!Save(stick)) { return; }
             _forceClose = true;
             Close();
         }
