@@ -117,7 +117,7 @@ namespace StickEditor.WpfForms
 
         public int BarcodeWide
         {
-            get { return GetBarcodeLenInMm(BarcodeBox.Text); }
+            get { return GetBarcodeLenInMm(BarCode); }
         }
 
         public bool Vertical
@@ -563,6 +563,12 @@ namespace StickEditor.WpfForms
 
         private void OkClick(object sender, RoutedEventArgs e)
         {
+            // A barcode longer than the printable width of the label (54 mm) is placed vertically.
+            if (BarcodeWide > 54)
+            {
+                MessageBox.Show(this, Translate.Value("WarningSetVertical"), "", MessageBoxButton.OK, MessageBoxImage.Information);
+                _vertical = true;
+            }
             DialogResult = true;
         }
 
