@@ -19,6 +19,9 @@ namespace StickEditor.BarcodeClasses
         {
             // Interleaved2Of5 registers as 125; the type is read again only when the text is drawn.
             barcodeType = 126;
+            // Interleaved2Of5's minimum leaves 5 px of bars under the text; the two bearers (2
+            // modules of 2 px each at size 1) come on top.
+            MinHeight = 24 + 2 * Bearer.Length * 2;
         }
 
         protected override string CheckValue(string value)
