@@ -211,6 +211,9 @@ namespace StickEditor.WpfForms
 
 		private void SetWeightTypes()
 		{
+			weightType.ItemsSource = GenListWeightType(Convert.ToInt32(BarType.SelectedValue));
+			// The new list may have dropped the selection: select the stick's weight type again.
+			weightType.GetBindingExpression(ComboBox.SelectedValueProperty)?.UpdateTarget();
 		}
 
 		/// <summary>
