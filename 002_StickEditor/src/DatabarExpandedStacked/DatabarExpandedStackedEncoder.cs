@@ -101,6 +101,7 @@ namespace DatabarExpandedStacked
 
             BuildRows(widths, sequence, segmentsPerRow / 2, barcodeSize);
 
+            // Bar rows, separator rows, then the text lines BaseBarcode prints under them.
             textHeight = TextLines(field, barcodeSize) * TextLineHeight;
             Height = bBigRowCount * BarRowModules * barcodeSize + smallRowSize + textHeight;
             MinHeight = Height;
@@ -384,6 +385,7 @@ namespace DatabarExpandedStacked
                 Symbol.Add(new DatabarRow(BarRowModules, bars[r], width, barcodeSize));
             }
             Width = width * barcodeSize;
+            // BaseBarcode draws each separator row 1 + barcodeSize pixels high.
             smallRowSize = 3 * (bBigRowCount - 1) * (1 + barcodeSize);
         }
 
