@@ -7,6 +7,8 @@ using Xunit;
 
 namespace Tests
 {
+    // Runs apart from every other test: Translate's texts are shared, unsynchronised state.
+    [Collection("Database")]
     public class TranslateTests
     {
         [Fact]
