@@ -1,4 +1,4 @@
-// Builders draw upright pictures with (0,0) at the top left and y going down; SetPixel puts (x, y) at (X + x, Y + y), or under RotatedPrint at (X + y, Y - 1 - x) (a quarter turn counter-clockwise, X/Y its bottom-left corner); an element's own picture (one-colour constructor) is stored bottom-up because Element shows it flipped, the three-colour label surface top-down because it is shown as it is.
+// Builders draw upright pictures with (0,0) at the top left and y going down; SetPixel puts (x, y) at (X + x, Y + y), or under RotatedPrint at (X + y, Y - 1 - x) (a quarter turn counter-clockwise, X/Y its bottom-left corner). Rows are stored top-down: the editor's canvas is flipped vertically and Element flips its picture back.
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -15,7 +15,6 @@ namespace StickEditor.Classes
     {
         private readonly byte[] _pixels;
         private readonly Color[] _colors;
-        private readonly bool _bottomUp;
         private WriteableBitmap _writeableBitmap;
         private bool _changed = true;
 
@@ -23,7 +22,7 @@ namespace StickEditor.Classes
         /// An element's own picture: transparent background, ink in pixelColor.
         /// </summary>
         public ScaledBitmap(int width, int height, Color pixelColor)
-            : this(width, height, new[] { Colors.Transparent, pixelColor, pixelColor }, true)
+            : this(width, height, new[] { Colors.Transparent, pixelColor, pixelColor })
         {
         }
 
@@ -31,11 +30,11 @@ namespace StickEditor.Classes
         /// A label surface that elements are drawn into one after another (preview, Lite, receipt).
         /// </summary>
         public ScaledBitmap(int width, int height, Color pixelColor, Color textPixelColor, Color backColor)
-            : this(width, height, new[] { backColor, pixelColor, textPixelColor }, false)
+            : this(width, height, new[] { backColor, pixelColor, textPixelColor })
         {
         }
 
-        private ScaledBitmap(int width, int height, Color[] colors, bool bottomUp)
+        private ScaledBitmap(int width, int height, Color[] colors)
         {
             Width = width;
             Height = height;
@@ -44,7 +43,6 @@ namespace StickEditor.Classes
             FixDrawHeight = height;
             CurentColor = 1;
             _colors = colors;
-            _bottomUp = bottomUp;
             _pixels = new byte[width * height];
         }
 
@@ -124,8 +122,7 @@ namespace StickEditor.Classes
             var data = new byte[_pixels.Length * 4];
             for (var i = 0; i < _pixels.Length; i++)
             {
-                var row = i / Width;
-                var at = ((_bottomUp ? Height - 1 - row : row) * Width + i % Width) * 4;
+                var at = i * 4;
                 var color = _colors[_pixels[i]];
                 data[at] = color.B;
                 data[at + 1] = color.G;
