@@ -11,32 +11,12 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// DataLayer on a temp database made from the shipped script. DataLayer reads the static
-    /// Settings.BaseName, so every test class that uses the database joins this collection.
+    /// DataLayer on a temp database made from the shipped script.
     /// </summary>
-    [CollectionDefinition("Database", DisableParallelization = true)]
-    public class DatabaseCollection
-    {
-    }
-
     [Collection("Database")]
-    public class DataLayerTests : IDisposable
+    public class DataLayerTests : TempDatabase
     {
         private const string Ean13Rule = "P2P1N5N4N3N2N1W5W4W3W2W1K1";
-        private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
-        private readonly DataLayer _dl = DataLayer.Instance;
-
-        public DataLayerTests()
-        {
-            DataLayer.CreateDatabaseIfMissing(_file);
-            Settings.BaseName = _file;
-        }
-
-        public void Dispose()
-        {
-            SQLiteConnection.ClearAllPools();
-            File.Delete(_file);
-        }
 
         private void Sql(string sql)
         {

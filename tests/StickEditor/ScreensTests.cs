@@ -1,7 +1,4 @@
 using System;
-using System.Data.SQLite;
-using System.IO;
-using StickEditor;
 using StickEditor.Classes;
 using StickEditor.Data;
 using Xunit;
@@ -12,23 +9,8 @@ namespace Tests
     /// The models of the LITE and receipt screens on a temp database made from the shipped script.
     /// </summary>
     [Collection("Database")]
-    public class ScreensTests : IDisposable
+    public class ScreensTests : TempDatabase
     {
-        private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
-        private readonly DataLayer _dl = DataLayer.Instance;
-
-        public ScreensTests()
-        {
-            DataLayer.CreateDatabaseIfMissing(_file);
-            Settings.BaseName = _file;
-        }
-
-        public void Dispose()
-        {
-            SQLiteConnection.ClearAllPools();
-            File.Delete(_file);
-        }
-
         private static object[] Values(LiteSettings s) =>
             new object[] { s.Height, s.Prefix, s.BarcodeId, s.Info1, s.Info2, s.IsDatePrinting, s.WeightType };
 
