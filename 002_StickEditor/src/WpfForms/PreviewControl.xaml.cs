@@ -32,6 +32,8 @@ namespace StickEditor.WpfForms
             GoodsBox.ItemsSource = ((Good[])FindResource("Goods")).Where(e => e.ProOrder != "")
                                            .OrderBy(e => e.ProOrder)
                                            .ToArray();
+            // ProControl's Loaded, which builds the first preview, comes before this control's.
+            SetSelectedGoodFromSettings();
             // -1 means no template: BuildScaledBitmap clears the preview for any negative id.
             _id = -1;
         }
