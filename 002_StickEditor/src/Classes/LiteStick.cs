@@ -168,9 +168,12 @@ namespace StickEditor.Classes
 
                 // Three columns: caption above, value below.
                 var column = width / 3;
+                // The weight as the barcode carries it: whole grams less the digits the weight type drops.
+                var unit = (decimal)Math.Pow(10, WeightType);
+                var weight = decimal.Truncate(Math.Round(good.NetWeight * 1000) / unit) * unit / 1000;
                 var values = new[]
                 {
-                    good.NetWeight.ToString("F" + (3 - WeightType), Inv) + " " + Translate.Value("Kg"),
+                    weight.ToString("F" + (3 - WeightType), Inv) + " " + Translate.Value("Kg"),
                     good.Price.ToString("F2", Inv),
                     good.Cost.ToString("F2", Inv)
                 };
