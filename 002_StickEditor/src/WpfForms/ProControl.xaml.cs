@@ -77,7 +77,8 @@ namespace StickEditor.WpfForms
 
                 terminalId++;
             }
-            LabelsListGrid.DataContext = _labels;
+            // Set directly, as add and delete do: their ItemsSource replaces the XAML binding.
+            LabelsListGrid.ItemsSource = _labels;
             if (_labels.Count > 0)
             {
                 StickListElement element = _labels[0];
