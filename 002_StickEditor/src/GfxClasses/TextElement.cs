@@ -13,6 +13,8 @@ namespace StickEditor.GfxClasses
             _text = text;
 
             ((BarcodeClasses.Label)GfxBuilder).SetText(_text);
+            // Text's constructor sized the field to the empty text; a stored field is resized later.
+            SetSizeAsImage(GfxBuilder.GetImage());
             // Runs after Text's handler, which writes the producer's value ("" for free text).
             element.ElementProducerChanged += (sender, e) => SetText(_text);
         }
