@@ -780,14 +780,15 @@ namespace StickEditor.WpfForms
         }
 
         /// <summary>
-        /// Resizes the field on the 8-unit grid within the limits its builder sets.
+        /// Resizes the field on the 8-unit grid within the limits its builder sets; a minimum off the
+        /// grid (a 19-high font) is rounded up, as saving keeps whole units only.
         /// </summary>
         private void ResizeThumb_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
         {
             if (((FrameworkElement)sender).DataContext is Element element)
             {
-                element.Width = Math.Max(element.GetMinWidth(), Math.Min(element.GetMaxWidth(), (element.Width + e.HorizontalChange).SnapToGrid(8)));
-                element.Height = Math.Max(element.GetMinHeight(), Math.Min(element.GetMaxHeight(), (element.Height + e.VerticalChange).SnapToGrid(8)));
+                element.Width = Math.Min(element.GetMaxWidth(), Math.Max(element.GetMinWidth().SnapToGridUp(8), (element.Width + e.HorizontalChange).SnapToGrid(8)));
+                element.Height = Math.Min(element.GetMaxHeight(), Math.Max(element.GetMinHeight().SnapToGridUp(8), (element.Height + e.VerticalChange).SnapToGrid(8)));
             }
         }
 
