@@ -86,6 +86,13 @@ namespace Tests
         }
 
         [Fact]
+        public void Itf14TakesTheTerminalTextsOtherCharactersAsZeros()
+        {
+            // The terminal text (R) holds letters in every language; ITF-14 keeps its 14 digits.
+            Assert.Matches("^[0-9]{14}$", Sample().GetBarcodeString("01R5R4R3R2R100000000000000K1", BarcodeType.Itf14));
+        }
+
+        [Fact]
         public void Gs1DataHoldsTheAisSeparatedByGs()
         {
             ElementProducer.Good = Sample();

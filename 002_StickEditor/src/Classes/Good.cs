@@ -173,7 +173,10 @@ namespace StickEditor.Classes
                 {
                     var value = FieldValue(letter);
                     var at = value.Length - (second - '0');
-                    sb.Append(second >= '1' && second <= '9' && at >= 0 ? value[at] : '0');
+                    var c = second >= '1' && second <= '9' && at >= 0 ? value[at] : '0';
+                    // EAN-13 and ITF-14 hold digits only: another character of a text (R) is a 0,
+                    // which keeps every digit at its place.
+                    sb.Append(checkDigit && (c < '0' || c > '9') ? '0' : c);
                 }
             }
             return sb.ToString();
