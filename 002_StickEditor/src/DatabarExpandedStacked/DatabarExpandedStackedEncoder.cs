@@ -9,7 +9,8 @@ namespace DatabarExpandedStacked
     /// GS1 DataBar Expanded Stacked (ISO/IEC 24724). The data is a GS1 element string as the
     /// program builds it: a GS (29) first for the leading FNC1, further GS chars where an FNC1
     /// ends a variable-length field. It is encoded with general-purpose compaction.
-    /// All sizes are in pixels, one module being barcodeSize pixels wide.
+    /// All sizes are in pixels, one module being barcodeSize pixels wide; Width and Height are
+    /// rounded up to the 8-pixel grid on which the editor stores sizes.
     /// </summary>
     public class DatabarExpandedStackedEncoder
     {
@@ -103,7 +104,7 @@ namespace DatabarExpandedStacked
 
             // Bar rows, separator rows, then the text lines BaseBarcode prints under them.
             textHeight = TextLines(field, barcodeSize) * TextLineHeight;
-            Height = bBigRowCount * BarRowModules * barcodeSize + smallRowSize + textHeight;
+            Height = (bBigRowCount * BarRowModules * barcodeSize + smallRowSize + textHeight + 7) / 8 * 8;
             MinHeight = Height;
         }
 
@@ -384,7 +385,7 @@ namespace DatabarExpandedStacked
                 }
                 Symbol.Add(new DatabarRow(BarRowModules, bars[r], width, barcodeSize));
             }
-            Width = width * barcodeSize;
+            Width = (width * barcodeSize + 7) / 8 * 8;
             // BaseBarcode draws each separator row 1 + barcodeSize pixels high.
             smallRowSize = 3 * (bBigRowCount - 1) * (1 + barcodeSize);
         }
