@@ -582,7 +582,8 @@ namespace StickEditor.WpfForms
 
         private void DeleteLastParametr_Click(object sender, RoutedEventArgs e)
         {
-            string oldBarCode = BarcodeBox.Text.Replace(" ", "");
+            // BarCode drops only the separators; a space constant ("0 ") stays a pair.
+            string oldBarCode = BarCode;
             if (oldBarCode.Length < 2)
             {
                 return;
