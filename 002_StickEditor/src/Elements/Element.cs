@@ -188,7 +188,8 @@ namespace StickEditor.Elements
             // builder while the swap is half done.
             rotateInProgress = true; 
 
-            // A quarter turn clockwise when rotated; false sets the angle back to 0 rather than
+            // A quarter turn counter-clockwise on screen when rotated (canvas and picture are both
+            // flipped); false sets the angle back to 0 rather than
             // turning it the other way.
             var angle = value ? -90 : 0;
             _gfxContent.LayoutTransform = new RotateTransform(angle);           
