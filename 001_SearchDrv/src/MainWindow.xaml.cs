@@ -7,6 +7,7 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
 using SearchDrv.Properties;
 
 namespace SearchDrv
@@ -36,25 +37,38 @@ namespace SearchDrv
         {
             AddEntry dialog = new AddEntry(this, "", null, "");
             if (dialog.ShowDialog() != true) return;
-            ComCall.InsertScale(dialog.InterfaceScale, dialog.NameScale);
-            LoadList();
-            Scale added = _scales.FirstOrDefault(s => s.Interface == dialog.InterfaceScale);
-            if (added != null)
+            string address = dialog.InterfaceScale;
+            ComCall.InsertScale(address, dialog.NameScale);
+            // The terminal joins the rows shown, as SetOnline adds one, so the others keep their
+            // search results and unsaved ticks; a listed address updates its own row.
+            Scale added = _scales.FirstOrDefault(s => s.Interface == address);
+            if (added == null)
             {
-                added.Serial = dialog.SerialScale;
+                added = new Scale(address, dialog.NameScale, false, null, false, 0);
+                _scales.Add(added);
             }
+            else
+            {
+                added.Description = dialog.NameScale;
+                // Description raises no change notification, so the rows are redrawn.
+                ScaleGrid.CancelEdit(DataGridEditingUnit.Row);
+                ScaleGrid.Items.Refresh();
+            }
+            added.Serial = dialog.SerialScale;
         }
 
         private void EditClick(object sender, RoutedEventArgs e)
         {
             Scale scale = Current;
             if (scale == null) return;
-            // A double-click may have opened a cell for editing; the dialog takes over instead.
-            ScaleGrid.CancelEdit();
+            // A double-click may have opened a cell, and with it its row, for editing; the dialog
+            // takes over instead, and the redraw below is refused while any edit is open.
+            ScaleGrid.CancelEdit(DataGridEditingUnit.Row);
             AddEntry dialog = new AddEntry(this, scale.Description, scale.Serial, scale.Interface);
             if (dialog.ShowDialog() != true) return;
             scale.Interface = dialog.InterfaceScale;
             scale.Description = dialog.NameScale;
+            scale.Serial = dialog.SerialScale;
             // Description raises no change notification, so the rows are redrawn.
             ScaleGrid.Items.Refresh();
         }
