@@ -111,8 +111,9 @@ namespace StickEditor
         protected override void OnExit(ExitEventArgs e)
         {
             StickEditor.Properties.Settings.Default.Save();
-            // Not there when a FromSyviRen start was given a missing file.
-            if (File.Exists(Settings.BaseName))
+            // Only a start that opened its window has a database to tidy: a FromSyviRen start
+            // quits before that when TestDb refuses the file or the file is missing.
+            if (MainWindow != null)
             {
                 DataLayer.Instance.DbOnClose();
             }

@@ -206,7 +206,7 @@ namespace StickEditor.WpfForms
                     .ToArray();
 
             _sickId = sickId;
-            Title = string.Format(Translate.Value("StickFormTitle") + " ({0})", stickName);
+            Title = string.Format(Translate.Value("StickFormTitle"), stickName);
             WindowState = windowState;
         }
 
