@@ -66,5 +66,14 @@ namespace Tests.StickEditor
             Assert.StartsWith("..##", Modules(eight.Symbol[0]));
             Assert.StartsWith("##..", Modules(eight.Symbol[4]));
         }
+
+        // 70 digits: 5 + 35 * 7 = 250 of the 252 data bits. A 71st digit needs 7 more, so the
+        // encoder refuses it and Ean128Edit must refuse it before the editor builds the symbol.
+        [Fact]
+        public void DataOverTheDataBitsIsRefused()
+        {
+            Assert.Equal(22 / 2, new DatabarExpandedStackedEncoder(GS + new string('1', 70), 1, 8).Finders.Length);
+            Assert.Throws<System.ArgumentException>(() => new DatabarExpandedStackedEncoder(GS + new string('1', 71), 1, 8));
+        }
     }
 }

@@ -94,7 +94,7 @@ namespace StickEditor.Elements
 
         /// <summary>
         /// Setting BarcodeSize calls OnBarcodeSize, which resizes the element; the value 2 doubles
-        /// it and any other value halves it.
+        /// it and any other value halves it, while a DataBar field takes its symbol's size.
         /// </summary>
         public static readonly DependencyProperty BarcodeSizeProperty =
             DependencyProperty.Register("BarcodeSizeProperty", typeof (int),
@@ -169,6 +169,16 @@ namespace StickEditor.Elements
                         Height = (value == 2 ? Width * 2 : Width / 2) + delta;
                         Width = value == 2 ? Width * 2 : Width / 2;
                     }
+                }
+                else if (((BaseBarcode)GfxBuilder).barcodeType == StickEditor.ValueCode.CODE128)
+                {
+                    // GS1 DataBar Expanded Stacked is encoded again for the new size, and the
+                    // field takes its symbol's width and height, which lie across when rotated.
+                    ((BaseBarcode)GfxBuilder).SetRotated(Rotated);
+                    var width = ((BaseBarcode)GfxBuilder).GetMinWidth();
+                    var height = ((BaseBarcode)GfxBuilder).GetMinHeight();
+                    Height = Rotated ? width : height;
+                    Width = Rotated ? height : width;
                 }
                 else
                 {

@@ -1,3 +1,4 @@
+using DatabarExpandedStacked;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -410,7 +411,8 @@ namespace StickEditor.WpfForms
 
         /// <summary>
         /// The fault of the whole barcode: GS1-128 holds 48 data characters, GS1 DataBar Expanded
-        /// 74 digits or 41 characters, and all DataMatrix symbols of a label 1000.
+        /// 74 digits or 41 characters as far as its encoder takes them, and all DataMatrix
+        /// symbols of a label 1000.
         /// </summary>
         private string CheckSize(string rule)
         {
@@ -421,7 +423,19 @@ namespace StickEditor.WpfForms
                     return _otherSymbols + length > 1000 ? Translate.Value("CodeDataMatrixMaxCout") : null;
                 case BarcodeType.GS1DataBarExpandedStacked:
                     var numeric = Pairs(rule).All(p => p == GsPair || (p[0] == '0' ? Digits.IndexOf(p[1]) >= 0 : TextLetters.IndexOf(p[0]) < 0));
-                    return length - 1 > (numeric ? 74 : 41) ? Translate.Value("Ean128EditTooBig") : null;
+                    if (length - 1 > (numeric ? 74 : 41))
+                        return Translate.Value("Ean128EditTooBig");
+                    // The encoder has general-purpose compaction alone, whose 252 data bits can
+                    // hold less than that; data it refuses would stop the editor.
+                    try
+                    {
+                        new DatabarExpandedStackedEncoder(GetEan128BarcodeData(rule, new Good()), 1, 8);
+                        return null;
+                    }
+                    catch (ArgumentException)
+                    {
+                        return Translate.Value("Ean128EditTooBig");
+                    }
                 default:
                     return length - 1 > 48 ? Translate.Value("Ean128EditTooBig") : null;
             }
