@@ -416,7 +416,8 @@ namespace StickEditor.WpfForms
         /// </summary>
         private string CheckSize(string rule)
         {
-            var length = GetEan128BarcodeData(rule, new Good()).Length;
+            var data = GetEan128BarcodeData(rule, new Good());
+            var length = data.Length;
             switch (_barType)
             {
                 case BarcodeType.GS1DataMatrix:
@@ -429,7 +430,7 @@ namespace StickEditor.WpfForms
                     // hold less than that; data it refuses would stop the editor.
                     try
                     {
-                        new DatabarExpandedStackedEncoder(GetEan128BarcodeData(rule, new Good()), 1, 8);
+                        new DatabarExpandedStackedEncoder(data, 1, 8);
                         return null;
                     }
                     catch (ArgumentException)
