@@ -47,6 +47,22 @@ namespace Tests
             });
         }
 
+        [Theory]
+        // The keys HelpHelper asks for in each edition; help_te has TeTopicsEan13 where help_pf has the Pf ones.
+        [InlineData("help_te.hhk", "TopicsMainMenu TopicsLite TopicsPro TopicsProLib TopicsProSet TopicsStickEdit TeTopicsEan13 TopicsPictograms TopicsGfxEditor TopicsImageImport")]
+        [InlineData("help_pf.hhk", "TopicsMainMenu TopicsLite TopicsPro TopicsProLib TopicsProSet TopicsStickEdit TopicsPictograms TopicsGfxEditor TopicsImageImport " +
+            "PfTopicsEan13 PfTopicsI2O5 PfTopicsItf14 PfTopicsCode39 PfTopicsCode128 PfTopicsEan128 PfTopicsGS1DataBarExpandedStacked PfTopicsDataMatrix PfTopicsGS1DataMatrix PfTopicsReceipt")]
+        public void HelpIndexHoldsEveryKeywordOfItsEdition(string index, string keys)
+        {
+            Translate.InitTr("419");
+            string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Help", index));
+            // The compiled file is copied where HelpHelper falls back to (the test's output holds the program's).
+            Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, "LanguageResources", "419", Path.ChangeExtension(index, ".chm"))));
+
+            foreach (string key in keys.Split(' '))
+                Assert.Contains("<param name=\"Name\" value=\"" + Translate.Value(key) + "\">", text);
+        }
+
         // The file that the build copies beside the program (and the tests).
         static readonly string ShippedFile = Path.Combine(AppContext.BaseDirectory, "TranslateLabelEditor.xml");
 
