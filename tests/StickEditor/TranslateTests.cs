@@ -59,8 +59,11 @@ namespace Tests
             // The compiled file is copied where HelpHelper falls back to (the test's output holds the program's).
             Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, "LanguageResources", "419", Path.ChangeExtension(index, ".chm"))));
 
-            foreach (string key in keys.Split(' '))
-                Assert.Contains("<param name=\"Name\" value=\"" + Translate.Value(key) + "\">", text);
+            string[] names = keys.Split(' ').Select(key => "<param name=\"Name\" value=\"" + Translate.Value(key) + "\">").ToArray();
+            foreach (string name in names)
+                Assert.Contains(name, text);
+            // No other keyword stands in the index.
+            Assert.Equal(names.Length, text.Split("<param name=\"Name\"").Length - 1);
         }
 
         // The file that the build copies beside the program (and the tests).
