@@ -91,6 +91,30 @@ namespace Tests
 
             _dl.StickSetFiltredElements(new List<int>());
             Assert.Single(_dl.SticksGet(true));
+
+            // A reader in another connection keeps the commit from its lock; the failed change
+            // must not leave its transaction holding the file.
+            using (var reader = new SQLiteConnection("Data Source=" + _file))
+            {
+                reader.Open();
+                using (var command = new SQLiteCommand("BEGIN; SELECT count(*) FROM Sticks;", reader))
+                {
+                    command.ExecuteNonQuery();
+                }
+                Assert.ThrowsAny<SQLiteException>(() => _dl.StickSetFiltredElements(new List<int> { 121 }));
+            }
+            _dl.StickSetFiltredElements(new List<int> { 121 });
+            Assert.Empty(_dl.SticksGet(true));
+        }
+
+        [Fact]
+        public void MissingFileLeavesNoConnectionBehind()
+        {
+            Settings.BaseName = _file + ".missing";
+            Assert.ThrowsAny<SQLiteException>(() => _dl.StickGet(1));
+
+            Settings.BaseName = _file;
+            Assert.Single(_dl.SticksGet(true));
         }
 
         [Fact]

@@ -470,25 +470,33 @@ namespace StickEditor.Data
 		public void StickSetFiltredElements(List<int> elements)
 		{
 			// The delete and the inserts are committed together.
-			TransactionStart();
-			ExecuteNonQuery("DELETE FROM FiltredElements");
-
-			if (elements.Count > 0)
+			try
 			{
-				var query = new StringBuilder();
-				// The leading -1 row lets every real value follow "UNION ALL". For example, {5, 7}
-				// becomes "SELECT -1 as ID UNION ALL SELECT 5 UNION ALL SELECT 7". An empty list
-				// just clears the table, so nothing is filtered.
-				query.Append("insert into FiltredElements SELECT -1 as ID ");
+				TransactionStart();
+				ExecuteNonQuery("DELETE FROM FiltredElements");
 
-				foreach (var el in elements)
+				if (elements.Count > 0)
 				{
-					query.AppendFormat("UNION ALL SELECT {0} ", el);
-				}
+					var query = new StringBuilder();
+					// The leading -1 row lets every real value follow "UNION ALL". For example, {5, 7}
+					// becomes "SELECT -1 as ID UNION ALL SELECT 5 UNION ALL SELECT 7". An empty list
+					// just clears the table, so nothing is filtered.
+					query.Append("insert into FiltredElements SELECT -1 as ID ");
 
-				ExecuteNonQuery(query.ToString());
+					foreach (var el in elements)
+					{
+						query.AppendFormat("UNION ALL SELECT {0} ", el);
+					}
+
+					ExecuteNonQuery(query.ToString());
+				}
+				TransactionCommit();
 			}
-			TransactionCommit();
+			catch (Exception)
+			{
+				TransactionRollback();
+				throw;
+			}
 		}
 
 		public int GetNewIdFromStick()
@@ -717,6 +725,7 @@ namespace StickEditor.Data
 							includeProperty = false;
 						}
 					}
+					reader.Close();
 
 					// Files that lack the BarcodeSize column get it added with default 1, so the
 					// element queries below can select it unconditionally.
@@ -828,20 +837,25 @@ namespace StickEditor.Data
 
 		private static void TransactionRollback()
 		{
+			// The caller rethrows its own error, so a failing rollback (none was begun when the
+			// open failed) is not reported; the connection is released either way.
 			try
 			{
 				_transaction.Rollback();
-				DisposeTransaction();
 			}
 			catch
 			{
+			}
+			finally
+			{
+				DisposeTransaction();
 			}
 		}
 
 		private static void DisposeTransaction()
 		{
 			_transactionConnection.Close();
-			_transaction.Dispose();
+			_transaction?.Dispose();
 			_transactionConnection.Dispose();
 			_transaction = null;
 			_transactionConnection = null;
@@ -866,7 +880,7 @@ namespace StickEditor.Data
 
 		private DataTable ExecuteDataTable(string sql, Hashtable par, SQLiteConnection conn)
 		{
-			var reader = GetCommand(conn, sql, par).ExecuteReader();
+			using var reader = GetCommand(conn, sql, par).ExecuteReader();
 			var columnsCount = reader.FieldCount;
 
 			var res = new DataTable();
