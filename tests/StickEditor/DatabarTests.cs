@@ -62,6 +62,8 @@ namespace Tests.StickEditor
             Assert.Equal(2 * 3 * 3, eight.smallRowSize);
             // 4 pairs of 49 modules and the guards, 2 px a module.
             Assert.Equal((4 * 49 + 4) * 2, eight.Width);
+            // The text "(01)...(21)XYZ98765", 62 glyphs of 8 px, takes two lines under 400 px.
+            Assert.Equal(2 * 19, eight.textHeight);
             // The second row runs right to left: it starts with the dark half of the right guard.
             Assert.StartsWith("..##", Modules(eight.Symbol[0]));
             Assert.StartsWith("##..", Modules(eight.Symbol[4]));

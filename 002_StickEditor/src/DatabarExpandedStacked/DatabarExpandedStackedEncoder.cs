@@ -103,7 +103,7 @@ namespace DatabarExpandedStacked
             BuildRows(widths, sequence, segmentsPerRow / 2, barcodeSize);
 
             // Bar rows, separator rows, then the text lines BaseBarcode prints under them.
-            textHeight = TextLines(field, barcodeSize) * TextLineHeight;
+            textHeight = TextLines(field) * TextLineHeight;
             Height = (bBigRowCount * BarRowModules * barcodeSize + smallRowSize + textHeight + 7) / 8 * 8;
             MinHeight = Height;
         }
@@ -418,10 +418,10 @@ namespace DatabarExpandedStacked
 
         /// <summary>
         /// Lines of the human-readable text as BaseBarcode lays it out: each element printed as
-        /// "(AI)data", a new line begun where the next element no longer fits in
-        /// Width * barcodeSize / 8 characters.
+        /// "(AI)data", a new line begun where the next element no longer fits in Width / 8
+        /// characters (Width already holds barcodeSize).
         /// </summary>
-        private int TextLines(string field, int barcodeSize)
+        private int TextLines(string field)
         {
             List<int> groups = new List<int>();
             int pos = 0;
@@ -440,8 +440,8 @@ namespace DatabarExpandedStacked
             {
                 return 0;
             }
-            int perLine = Width * barcodeSize / TextCharWidth;
-            if (groups.Sum() * TextCharWidth <= Width * barcodeSize)
+            int perLine = Width / TextCharWidth;
+            if (groups.Sum() * TextCharWidth <= Width)
             {
                 return 1;
             }

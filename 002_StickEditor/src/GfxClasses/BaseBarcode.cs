@@ -209,7 +209,8 @@ namespace StickEditor.GfxClasses
 
             if (DefaultWidth != null)
             {
-                ret = DefaultWidth.Value * barcodeSize;
+                // The square 2D side already holds barcodeSize.
+                ret = barcodeType == 129 || barcodeType == 130 || barcodeType == 131 ? DefaultWidth.Value : DefaultWidth.Value * barcodeSize;
             }
             else
             {
@@ -323,14 +324,16 @@ namespace StickEditor.GfxClasses
                 return width;
             }
 
-            if (MinWidth != null && (width < MinWidth))
+            // Linear limits are unscaled, so they are compared and applied times barcodeSize, as
+            // GetMinWidth and GetMaxWidth report them.
+            if (MinWidth != null && (width < MinWidth * barcodeSize))
             {
-                width = MinWidth.Value;
+                width = MinWidth.Value * barcodeSize;
             }
 
             if (MaxWidth != null && (width > (MaxWidth * barcodeSize)))
             {
-                width = MaxWidth.Value;
+                width = MaxWidth.Value * barcodeSize;
             }
 
             if (width <= 0)
@@ -349,6 +352,10 @@ namespace StickEditor.GfxClasses
             // 2D heights are not clamped. The given height becomes the fixed min, max and default.
             if (barcodeType == 129 || barcodeType == 130 || barcodeType == 131)
             {
+                if (Height != height)
+                {
+                    Changed = true;
+                }
                 this.Height = height;
 
                 MinHeight = Height;
@@ -410,10 +417,10 @@ namespace StickEditor.GfxClasses
                 // before it is measured.
                 var code = this.CorrectBarcode(this.Input).ToLower().Replace(Convert.ToChar(29).ToString(), "");
                 var symbolCharWidth = FontHelper.GetFontWidth(FontTypeGs1DataBar);
-                // If the text is wider than the scaled bar width, it is regrouped. For example, 8
-                // px glyphs with Width 100 and size 1 give 12 characters per line.
-                var maxdisplayLongth = (int)Math.Ceiling(((decimal)symbolCharWidth * code.Length) / (Width * barcodeSize));
-                var textOnBarcode = (Width * barcodeSize) / symbolCharWidth;
+                // If the text is wider than the bars, it is regrouped. Width already holds
+                // barcodeSize: for example, 8 px glyphs with Width 100 give 12 characters per line.
+                var maxdisplayLongth = (int)Math.Ceiling(((decimal)symbolCharWidth * code.Length) / Width);
+                var textOnBarcode = Width / symbolCharWidth;
 
                 if (maxdisplayLongth > 1)
                 {
@@ -555,7 +562,8 @@ namespace StickEditor.GfxClasses
             int height = Height;
             // The rendered matrix is resized to the current Width × Height. This is why SetWidth
             // and SetHeight for 2D types simply accept the value.
-            var resized = dmd.ResizeBitmap(dmd.Image, Width, height, 1);
+            using var symbol = dmd.Image;
+            using var resized = dmd.ResizeBitmap(symbol, Width, height, 1);
             for (int i = 0; i < width; i++)
             {
                 for (int j = 0; j < height; j++)
@@ -578,7 +586,7 @@ namespace StickEditor.GfxClasses
             // Space left for the tall rows after the small rows and the text is split evenly among
             // the big rows.
             int currBarHeight = Height - Encoder.smallRowSize - Encoder.textHeight;
-            currBarHeight = (int)Math.Ceiling((decimal)(currBarHeight / Encoder.bBigRowCount));
+            currBarHeight = (int)Math.Ceiling((decimal)currBarHeight / Encoder.bBigRowCount);
             int count = 0;
             for (int i = 0; i < Encoder.Symbol.Count; i++)
             {
