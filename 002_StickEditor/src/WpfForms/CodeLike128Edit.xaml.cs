@@ -439,13 +439,11 @@ namespace StickEditor.WpfForms
 
         private bool CheckElements(string elements)
         {
-            // Characters outside the alphabet are removed before checking, so they do not cause a
-            // rejection here. The text is upper-cased for Code-128 as well as Code-39.
+            // The text is checked as it will be added, so a lower-case field or a character
+            // outside the alphabet is rejected. Only I2of5 drops spaces, its separators.
             elements = _barType == BarcodeType.I2Of5
                 ? new string(elements.Where(c => c != ' ').ToArray())
-                : _barType == BarcodeType.Code39
-                    ? new string(elements.ToUpper().Where(c => Code39Alphabet.Contains(c)).ToArray())
-                    : new string(elements.ToUpper().Where(c => Code128Alphabet.Contains(c)).ToArray());
+                : elements;
 
             if (elements.Length % 2 != 0)
             {

@@ -196,7 +196,7 @@ namespace StickEditor.WpfForms
 							new ListElement
 								{
 									SelectedValue = 3,
-									DisplayValue = Translate.Value("LiteControlFrom") + " 1 " + Translate.Value("LiteControlTo") + " 99999 " + Translate.Value("Kg")
+									DisplayValue = Translate.Value("LiteControlFrom") + " 1 " + Translate.Value("LiteControlTo") + " 999999 " + Translate.Value("Kg")
 								}
 						};
 				default:

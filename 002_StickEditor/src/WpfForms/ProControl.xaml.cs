@@ -47,7 +47,8 @@ namespace StickEditor.WpfForms
         private void FillLabelList()
         {
             // The handler is detached while the list is rebuilt so that setting the selection
-            // below does not trigger a second preview build; it is re-attached at the end.
+            // below does not trigger a second preview build; it is re-attached at the end, and
+            // the first row gets the change handlers that the selection handler would attach.
             LabelsListGrid.SelectionChanged -= LabelsGrid_SelectionChanged;
             LabelsListGrid.BeginInit();
             _labels = DataLayer.Instance.SticksGet();
@@ -65,8 +66,8 @@ namespace StickEditor.WpfForms
                     // Elements of type 122 whose second character is not char 29 get "0" and char
                     // 29 prepended, so "AB" becomes "0", char 29, "AB". After that Data[1] is char
                     // 29, so the check leaves the element alone on later loads. Data shorter than
-                    // two characters throws here.
-                    if (element.ElementTypeId == 122 && element.Data[1] != Convert.ToChar(29))
+                    // two characters has no char 29 there and is prepended too.
+                    if (element.ElementTypeId == 122 && (element.Data.Length < 2 || element.Data[1] != Convert.ToChar(29)))
                     {
                         element.Data = "0" + Convert.ToChar(29) + element.Data;
                     }
@@ -83,6 +84,8 @@ namespace StickEditor.WpfForms
             {
                 StickListElement element = _labels[0];
                 LabelsListGrid.SelectedItem = element;
+                element.SticHeightChanged += item_SticHeightChanged;
+                element.StickDescriptionChanged += item_StickDescriptionChanged;
             }
 
             //preview

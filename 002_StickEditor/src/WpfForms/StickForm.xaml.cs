@@ -1464,7 +1464,7 @@ namespace StickEditor.WpfForms
         {
             // Same detach as in SetNewStickHeight: clearing and refilling must not apply a height.
             StickH.SelectionChanged -= StickH_OnSelectionChanged;
-            int curHeight = (int)StickH.SelectedItem;
+            int curHeight = _stickHeight;
             int startHEight = 30;
             StickH.Items.Clear();
             for (int i = startHEight; i <= 1000; i += 10)
